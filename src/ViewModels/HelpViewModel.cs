@@ -1,5 +1,6 @@
 using System.Collections.ObjectModel;
 using CommunityToolkit.Mvvm.Input;
+using DepotDownloaderGuiHelper.Infrastructure;
 using DepotDownloaderGuiHelper.Services.Interfaces;
 
 namespace DepotDownloaderGuiHelper.ViewModels;
@@ -52,7 +53,7 @@ public sealed class HelpViewModel : ViewModelBase
         // The link target is fixed and does not depend on the selected language; only the button
         // text is localized.
         OpenDetailedGuideCommand = new RelayCommand(() =>
-            _externalLinkService.OpenUrl("https://guide-blog.example/2026/05/06/depotdownloader-gui-helper-how-to-use/")
+            _externalLinkService.OpenUrl(AppLinks.BlogGuideUrl)
         );
 
         // Must follow creation of the collections, because RefreshTexts writes into them.

@@ -1,6 +1,7 @@
 using System;
 using CommunityToolkit.Mvvm.Input;
 using System.Linq;
+using DepotDownloaderGuiHelper.Infrastructure;
 using DepotDownloaderGuiHelper.Models;
 using DepotDownloaderGuiHelper.Services.Interfaces;
 
@@ -45,7 +46,7 @@ public sealed class JobResultViewModel : ViewModelBase
         ErrorSummary = job.ErrorSummary ?? string.Empty;
         HomeCommand = new RelayCommand(() => _navigationService.NavigateToHome());
         RetryCommand = new RelayCommand(() => _navigationService.NavigateToManifestDownload());
-        OpenDetailedGuideCommand = new RelayCommand(() => _externalLinkService.OpenUrl("https://guide.example/2026/05/06/depotdownloader-gui-helper-how-to-use/"));
+        OpenDetailedGuideCommand = new RelayCommand(() => _externalLinkService.OpenUrl(AppLinks.BlogGuideUrl));
         // This must run after _job and _errorHintService are assigned, because it ends in
         // ApplyStatusTexts, which reads both.
         RefreshTexts();

@@ -56,6 +56,22 @@ internal sealed class TestApp : IDisposable
         return Screen<HomeViewModel>();
     }
 
+    /// <summary>
+    /// Fails when a text property or list entry of the screen still shows a localization key.
+    /// </summary>
+    public static void AssertAllTextsLocalized(object screen)
+    {
+        var texts = screen.GetType().GetProperties()
+            .Select(property => property.GetValue(screen))
+            .SelectMany(value => value switch
+            {
+                string text => [text],
+                IEnumerable<string> list => list,
+                _ => []
+            });
+        Assert.All(texts, text => Assert.DoesNotMatch(@"^[A-Z][A-Za-z]+(\.[A-Za-z0-9]+)+$", text));
+    }
+
     public void Dispose()
     {
         _provider.Dispose();
