@@ -21,6 +21,8 @@ public static class ServiceRegistration
         services.AddSingleton<IInputValidationService, InputValidationService>();
         services.AddSingleton<IOutputDirectoryResolver, OutputDirectoryResolver>();
         services.AddSingleton<IDepotCommandBuilder, DepotCommandBuilder>();
+        services.AddSingleton<IDepotDownloadRunner, DepotDownloadRunner>();
+        services.AddSingleton<IErrorHintService, ErrorHintService>();
         services.AddSingleton<IViewModelFactory, ViewModelFactory>();
         services.AddSingleton<INavigationService, NavigationService>();
         services.AddSingleton<HomeViewModel>();
