@@ -23,6 +23,8 @@ public static class ServiceRegistration
         services.AddSingleton<IDepotCommandBuilder, DepotCommandBuilder>();
         services.AddSingleton<IDepotDownloadRunner, DepotDownloadRunner>();
         services.AddSingleton<IErrorHintService, ErrorHintService>();
+        services.AddSingleton<IDepotDownloaderPathResolver, DepotDownloaderPathResolver>();
+        services.AddSingleton<IDepotDownloaderHealthCheckService, DepotDownloaderHealthCheckService>();
         services.AddSingleton<IViewModelFactory, ViewModelFactory>();
         services.AddSingleton<INavigationService, NavigationService>();
         services.AddSingleton<HomeViewModel>();

@@ -94,9 +94,11 @@ public sealed class SettingsViewModel : ViewModelBase
         // before the fields reflect stored settings.
         InitializeAsyncCommand = new AsyncRelayCommand(InitializeAsync);
         BrowseDepotDownloaderCommand = new(ExecuteBrowseDepotDownloader);
-        // Clearing the path does not refresh ResolvedPathMessage, so the shown source stays stale
-        // until a browse, check or save.
-        ClearDepotDownloaderPathCommand = new(() => DepotDownloaderPath = string.Empty);
+        ClearDepotDownloaderPathCommand = new(() =>
+        {
+            DepotDownloaderPath = string.Empty;
+            RefreshResolvedPathMessage();
+        });
         BrowseOutputDirectoryCommand = new(ExecuteBrowseOutputDirectory);
         CheckDepotDownloaderCommand = new AsyncRelayCommand(ExecuteCheckDepotDownloaderAsync);
         SaveCommand = new AsyncRelayCommand(ExecuteSaveAsync);
