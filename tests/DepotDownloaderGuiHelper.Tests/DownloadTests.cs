@@ -129,7 +129,7 @@ public sealed class DownloadTests
         Assert.Equal("Cancelled", progress.StatusText);
         Assert.Equal(DownloadJobStatus.Cancelled, Assert.Single(await app.Get<IHistoryService>().LoadAsync()).Status);
         var toolsStillRunning = Directory.GetDirectories("/proc")
-            .Select(folder => File.Exists(Path.Combine(folder, "cmdline")) ? TryRead(Path.Combine(folder, "cmdline")) : "")
+            .Select(folder => TryRead(Path.Combine(folder, "cmdline")))
             .Where(commandLine => commandLine.Contains(app.Root));
         Assert.Empty(toolsStillRunning);
         var downloads = Path.Combine(app.Root, "downloads");
