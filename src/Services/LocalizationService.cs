@@ -10,18 +10,9 @@ namespace DepotDownloaderGuiHelper.Services;
 /// </summary>
 public sealed class LocalizationService : ILocalizationService
 {
-    private readonly string _stringsDirectory;
+    private static readonly string StringsDirectory = Path.Combine(AppContext.BaseDirectory, "Resources", "Strings");
+
     private IReadOnlyDictionary<string, string> _strings = new Dictionary<string, string>();
-
-    public LocalizationService()
-        : this(Path.Combine(AppContext.BaseDirectory, "Resources", "Strings"))
-    {
-    }
-
-    internal LocalizationService(string stringsDirectory)
-    {
-        _stringsDirectory = stringsDirectory;
-    }
 
     public event EventHandler? LanguageChanged;
 
@@ -49,7 +40,7 @@ public sealed class LocalizationService : ILocalizationService
     private async Task LoadAsync(string language)
     {
         var resolvedLanguage = ResolveLanguage(language);
-        await using var stream = File.OpenRead(Path.Combine(_stringsDirectory, $"{resolvedLanguage}.json"));
+        await using var stream = File.OpenRead(Path.Combine(StringsDirectory, $"{resolvedLanguage}.json"));
         _strings = await JsonSerializer.DeserializeAsync<Dictionary<string, string>>(stream)
             ?? new Dictionary<string, string>();
         CurrentLanguage = resolvedLanguage;
