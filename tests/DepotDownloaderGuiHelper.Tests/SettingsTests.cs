@@ -112,9 +112,8 @@ public sealed class SettingsTests
 
     private static async Task<SettingsViewModel> OpenSettingsAsync(TestApp app)
     {
-        await app.SaveSettingsAsync(new AppSettings { Language = "en-US", DefaultOutputDirectory = "/data/out", DefaultMaxDownloads = 4 });
-        await app.Main.InitializeAsync();
-        app.Screen<HomeViewModel>().OpenSettingsCommand.Execute(null);
+        var home = await app.StartAsync(new AppSettings { Language = "en-US", DefaultOutputDirectory = "/data/out", DefaultMaxDownloads = 4 });
+        home.OpenSettingsCommand.Execute(null);
         var settings = app.Screen<SettingsViewModel>();
         await settings.InitializeAsyncCommand.ExecutionTask!;
         return settings;

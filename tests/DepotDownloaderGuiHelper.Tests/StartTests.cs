@@ -1,4 +1,5 @@
 using System.Globalization;
+using DepotDownloaderGuiHelper.Models;
 using DepotDownloaderGuiHelper.Services.Interfaces;
 using DepotDownloaderGuiHelper.ViewModels;
 
@@ -11,7 +12,7 @@ public sealed class StartTests
     {
         using var app = new TestApp();
 
-        var home = await app.StartAsync("en-US");
+        var home = await app.StartAsync(new AppSettings { Language = "en-US" });
 
         Assert.True(app.Main.IsInitialized);
         Assert.Same(app.Get<HomeViewModel>(), home);
@@ -46,7 +47,7 @@ public sealed class StartTests
 
         Assert.Equal("No.Such.Key", localization.GetString("No.Such.Key"));
 
-        var home = await app.StartAsync("en-US");
+        var home = await app.StartAsync();
         var changes = 0;
         localization.LanguageChanged += (_, _) => changes++;
         await localization.ChangeLanguageAsync("ja-JP");

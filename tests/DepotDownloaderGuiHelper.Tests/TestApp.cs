@@ -47,11 +47,9 @@ internal sealed class TestApp : IDisposable
 
     public T Screen<T>() => Assert.IsType<T>(Main.CurrentViewModel);
 
-    public Task SaveSettingsAsync(AppSettings settings) => new JsonFileStore().SaveAsync(AppPaths.SettingsFilePath, settings);
-
-    public async Task<HomeViewModel> StartAsync(string language = "en-US")
+    public async Task<HomeViewModel> StartAsync(AppSettings? settings = null)
     {
-        await SaveSettingsAsync(new AppSettings { Language = language });
+        await new JsonFileStore().SaveAsync(AppPaths.SettingsFilePath, settings ?? new AppSettings { Language = "en-US" });
         await Main.InitializeAsync();
         return Screen<HomeViewModel>();
     }
