@@ -51,8 +51,7 @@ public sealed class SettingsViewModel : ViewModelBase
     private string _depotDownloaderPath = string.Empty;
     private string _defaultOutputDirectory = string.Empty;
     /// <summary>
-    /// This default and the text below must stay in step, because the numeric setter only rewrites
-    /// the text when the value changes.
+    /// This default and the text below start in step; the numeric setter rewrites the text.
     /// </summary>
     private int _defaultMaxDownloads = 8;
     private string _defaultMaxDownloadsText = "8";
@@ -341,11 +340,10 @@ public sealed class SettingsViewModel : ViewModelBase
         set
         {
             // Setting the number also rewrites the text, but typing in the text box never updates
-            // the number, so the two can differ until save-time parsing.
-            if (SetProperty(ref _defaultMaxDownloads, value))
-            {
-                DefaultMaxDownloadsText = value.ToString();
-            }
+            // the number, so the two can differ until save-time parsing. The text is rewritten even
+            // when the number is unchanged, so that reloading drops unsaved typing.
+            SetProperty(ref _defaultMaxDownloads, value);
+            DefaultMaxDownloadsText = value.ToString();
         }
     }
 

@@ -16,6 +16,10 @@ public sealed class SettingsTests
         Assert.Equal(("/data/out", "4", true), (settings.DefaultOutputDirectory, settings.DefaultMaxDownloadsText, settings.IsLanguageEnglishSelected));
         Assert.Equal($"Using the bundled DepotDownloader: {AppPaths.BundledDepotDownloaderPath}", settings.ResolvedPathMessage);
 
+        settings.DefaultMaxDownloadsText = "12";
+        await settings.InitializeAsyncCommand.ExecuteAsync(null);
+        Assert.Equal("4", settings.DefaultMaxDownloadsText);
+
         var savedText = File.ReadAllText(AppPaths.SettingsFilePath);
         settings.DefaultOutputDirectory = " ";
         await settings.SaveCommand.ExecuteAsync(null);
