@@ -79,9 +79,8 @@ public sealed class SettingsService : ISettingsService
             OpenFolderAfterSuccess = settings.OpenFolderAfterSuccess
         };
 
-        var defaultMaxDownloads = settings.DefaultMaxDownloads;
         // Same 1 to 32 range the request validator enforces; anything else falls back to 8.
-        normalized.DefaultMaxDownloads = defaultMaxDownloads is >= 1 and <= 32
+        normalized.DefaultMaxDownloads = settings.DefaultMaxDownloads is >= 1 and <= 32
             ? settings.DefaultMaxDownloads
             : 8;
 

@@ -65,8 +65,8 @@ public sealed class ViewModelFactory : IViewModelFactory
     }
 
     /// <summary>
-    /// The finished job is passed in by value of reference; this model reads it after the runner
-    /// has set its status.
+    /// The finished job is passed in by reference; this model reads it after the runner has set
+    /// its status.
     /// </summary>
     public JobResultViewModel CreateJobResult(DownloadJob job)
     {

@@ -766,9 +766,7 @@ public sealed class SettingsViewModel : ViewModelBase
             BuildCurrentSettings()
         );
 
-        // The null-forgiving operator relies on the resolver always supplying a path whenever
-        // IsResolved is true.
-        return result.IsResolved ? result.Path! : string.Empty;
+        return result.IsResolved ? result.Path : string.Empty;
     }
 
     /// <summary>
